@@ -1,6 +1,7 @@
 using Tallenix.Libraries.CSharp.Logging.Abstractions.Http;
 using Tallenix.Libraries.CSharp.Logging.Attributes;
 using Tallenix.Libraries.CSharp.Logging.Implementations.Http;
+using Tallenix.Libraries.CSharp.Logging.Implementations.Http.Handlers;
 using Tallenix.Libraries.CSharp.Logging.Implementations.Operation;
 using Tallenix.Libraries.CSharp.Logging.Tools.Http;
 using Microsoft.AspNetCore.Builder;
@@ -22,8 +23,28 @@ public static partial class Injections
 		return AddTallenixHttpLogging(services, settings);
 	}
 	
-	
-	
+	/// <summary>
+	/// The object storage parts are registered only when the settings hold an S3 configuration.
+	/// </summary>
+	public static IServiceCollection AddTallenixHttpLogging([NotNull] this IServiceCollection services, HttpLoggingSettings settings)
+	{
+		services.AddHttpContextAccessor();
+		services.TryAddSingleton<IHttpLoggingSettings>(settings);
+		// Scoped: the factory caches one context, so it must be one per request.
+		services.TryAddScoped<IHttpLoggingContextFactory, HttpLoggingContextFactory>();
+		services.TryAddScoped<IHttpLoggingOperationsService, HttpLoggingOperationsService>();
+		services.TryAddEnumerable(ServiceDescriptor.Singleton<IHttpLoggingHandler, DefaultHttpLoggingHandler>());
+
+		if (((IHttpLoggingSettings)settings).HasS3Configuration)
+		{
+			services.AddObjectStorageS3(HttpLoggingUploader.S3ClientName, settings.S3Configuration);
+			services.TryAddSingleton<IHttpLoggingPathBuilder, HttpLoggingPathBuilder>();
+			services.TryAddSingleton<IHttpLoggingUploader, HttpLoggingUploader>();
+			services.TryAddEnumerable(ServiceDescriptor.Singleton<IHttpLoggingHandler, ObjectStorageHttpLoggingHandler>());
+		}
+
+		return services;
+	}
 	
 	/// <summary>
 	/// Requests are only logged by middleware registered after this call, so it should be placed

@@ -104,5 +104,18 @@ namespace Tallenix.Libraries.CSharp.Logging.Attributes
             get => _useObjectStorage ?? false;
             set => _useObjectStorage = value;
         }
+
+        /// <summary>
+        /// True when the part was set, by the level constructor or by a named property.
+        /// </summary>
+        internal bool HasCustomRequestExecutingLevel => _requestExecutingLevel != null;
+        internal bool HasCustomRequestUrlLevel => _requestUrlLevel != null;
+        internal bool HasCustomRequestQueryLevel => _requestQueryLevel != null;
+        internal bool HasCustomRequestHeadersLevel => _requestHeadersLevel != null;
+        internal bool HasCustomRequestBodyLevel => _requestBodyLevel != null;
+        internal bool HasCustomResponseStatusCodeLevel => _responseStatusCodeLevel != null;
+        internal bool HasCustomResponseHeadersLevel => _responseHeadersLevel != null;
+        internal bool HasCustomResponseBodyLevel => _responseBodyLevel != null;
+        internal bool HasCustomUseObjectStorage => _useObjectStorage != null;
     }
 }

@@ -16,7 +16,7 @@ namespace Tallenix.Libraries.CSharp.Logging.Extensions
 			// Argument order differs from this method's own signature: OperationLog takes level
 			// before operation, so swapping them here would not compile only because the types
 			// differ.
-			return new OperationLog(logger, level, operation, args );
+			return new Implementations.Operation.OperationLog(logger, level, operation, args );
 		}
 
 

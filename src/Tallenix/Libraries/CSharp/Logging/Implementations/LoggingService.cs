@@ -83,6 +83,11 @@ public class LoggingService : ILoggingService
         return true;
     }
 
+    /// <summary>
+    /// Every part is written as it is read, so nothing is left to publish here.
+    /// </summary>
+    Task ILoggingService.LogSave() => Task.CompletedTask;
+
     void ILoggingService.LogExecuting(string endpointName)
     {
         if (_settings.RoutingDebug)
