@@ -89,7 +89,7 @@ internal class HttpLoggingOperation : IHttpLoggingOperation, IAsyncDisposable
     /// <param name="context">The context of current operation</param>
     private void LogRequestUrl(IHttpLoggingContext context)
     {
-        LogLevel level = context.Settings.RequestBodyLevel;
+        LogLevel level = context.Settings.RequestUrlLevel;
         
         // A part is skipped only when its level is None and object storage is off. If storage is
         // on, the part is still captured for the uploaded record even though the level is None.
