@@ -39,11 +39,17 @@ public static class Injections
         // One settings instance is shared by every service and middleware resolved from the
         // container.
         services.AddSingleton(settings);
+        services.AddSingleton<ILoggingSettings>(settings);
+        services.AddHttpContextAccessor();
+        // The uploader asks the factory for the client named "Logging"; null options make its
+        // uploads fail as a warning.
+        services.AddObjectStorageS3("Logging", settings.S3Options);
 
         // Factory and service are transient, so each resolution gets a new instance; the settings
         // singleton is the shared state.
         services.AddTransient<ILoggingContextFactory, LoggingContextFactory>();
-        services.AddTransient<ILoggingService, LoggingService>();
+        services.AddTransient<ILoggingUploader, LoggingUploader>();
+        services.AddTransient<ILoggingService, Impleme1ntations.LoggingService>();
 
         return services;
     }
