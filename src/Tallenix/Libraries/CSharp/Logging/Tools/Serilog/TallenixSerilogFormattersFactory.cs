@@ -82,7 +82,7 @@ public static class TallenixSerilogFormattersFactory
 		var filter   = parts.Where(e => !string.IsNullOrWhiteSpace(e));
 		var raw      = string.Join(',', filter);
 		// The outer braces are a template hole and the inner braces build the object literal;
-		// blank parts, such as empty labels, are dropped before joining.
+		// blank parts are dropped before joining.
 		var template = "{ {" + raw + "} }" + Environment.NewLine;
 
 		return new ExpressionTemplate(template, theme: TemplateTheme.Code);
@@ -96,7 +96,7 @@ public static class TallenixSerilogFormattersFactory
 	private static string PrepareLabels(IReadOnlyDictionary<string, string> labels)
 	{
 		if (labels is null)
-			return string.Empty;
+			return "undefined()";
 		
 		// Double quotes are swapped for single quotes because string literals in Serilog
 		// expressions use single quotes. A quote inside a label value would break the template.
