@@ -11,12 +11,18 @@ namespace Tallenix.Libraries.CSharp.ObjectStorage.S3.Implementations;
 
 internal class ObjectStorageS3Service : IObjectStorageS3Service
 {
-	private readonly IObjectStorageS3ServiceOptions? _options;
+	private readonly Lazy<IMinioClient> _client;
 
 	/// <summary>
-	/// Null options give a client whose every upload fails.
+	/// The client is built once, on the first upload; null options give a client whose every
+	/// upload fails.
 	/// </summary>
-	public ObjectStorageS3Service(IObjectStorageS3ServiceOptions? options) => _options = options;
+	public ObjectStorageS3Service(IObjectStorageS3ServiceOptions? options)
+		=> _client = new Lazy<IMinioClient>(() => new MinioClient()
+			.WithEndpoint(options!.Host)
+			.WithCredentials(options.AccessKey, options.SecretKey)
+			.WithSSL(options.Ssl)
+			.Build());
 
 	public Task<FileUploadResult> UploadAsync<T>(T content, UploadParameters parameters)
 	{
@@ -35,14 +41,9 @@ internal class ObjectStorageS3Service : IObjectStorageS3Service
 	{
 		try
 		{
-			using var client = new MinioClient()
-				.WithEndpoint(_options!.Host)
-				.WithCredentials(_options.AccessKey, _options.SecretKey)
-				.WithSSL(_options.Ssl)
-				.Build();
 			using var stream = new MemoryStream(parameters.Content);
 
-			await client.PutObjectAsync(new PutObjectArgs()
+			await _client.Value.PutObjectAsync(new PutObjectArgs()
 				.WithBucket(parameters.Bucket.Value)
 				.WithObject(parameters.Directory + parameters.FileName)
 				.WithStreamData(stream)
