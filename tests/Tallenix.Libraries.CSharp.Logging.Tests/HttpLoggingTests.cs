@@ -5,7 +5,9 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json.Linq;
 using Tallenix.Libraries.CSharp.Logging.Attributes;
+using Microsoft.Extensions.Logging.Testing;
 using Tallenix.Libraries.CSharp.Logging.Implementations.Http;
+using Tallenix.Libraries.CSharp.Logging.Implementations.Http.Handlers;
 using Tallenix.Libraries.CSharp.Logging.Tools.Http;
 using Tallenix.Libraries.CSharp.ObjectStorage.S3.Abstractions.Models;
 
@@ -63,6 +65,7 @@ public class HttpLoggingTests
 		Assert.Contains("Status: OK", status.Message);
 		Assert.Equal(LogLevel.Trace, app.Single("Response headers:").Level);
 		Assert.Contains("X-Reply: yes", app.Single("Response headers:").Message);
+		Assert.DoesNotContain("secret", app.Single("Response headers:").Message);
 		Assert.Equal(LogLevel.Critical, app.Single("Response body:").Level);
 		Assert.EndsWith("echo:hello", app.Single("Response body:").Message);
 		Assert.Equal(LogLevel.Debug, app.Single("Executed endpoint 'HTTP: POST /echo'").Level);
@@ -79,6 +82,32 @@ public class HttpLoggingTests
 
 		Assert.Equal(LogLevel.Information, app.Single("Request query url:").Level);
 		Assert.All(_parts.Where(e => e != "Request query url"), part => Assert.False(app.Has(part), part));
+	}
+
+	[Fact]
+	public async Task AnOuterErrorHandlerStillAnswersWhenTheEndpointThrows()
+	{
+		await using var app = await TestApp.StartAsync(
+			s => s.AddTallenixHttpLogging(o => o.ResponseBodyLevel = LogLevel.Information),
+			a =>
+			{
+				a.Use(TestApp.Catch);
+				a.UseTallenixHttpLogging();
+			});
+
+		await app.PostToFailingEndpointAsync();
+	}
+
+	[Fact]
+	public void NullQueryOrHeadersLogAnEmptyList()
+	{
+		var logger = new FakeLogger<DefaultHttpLoggingHandler>();
+		var handler = new DefaultHttpLoggingHandler(logger);
+
+		handler.LogRequestQuery(null, LogLevel.Information, null!);
+		handler.LogRequestHeaders(null, LogLevel.Information, null!);
+
+		Assert.Equal(new[] { "Request query parameters: ", "Request headers: " }, logger.Collector.GetSnapshot().Select(e => e.Message));
 	}
 
 	[HttpLogging(LogLevel.Warning, RequestBodyLevel = LogLevel.None)]

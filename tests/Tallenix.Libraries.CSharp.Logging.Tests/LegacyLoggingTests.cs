@@ -1,7 +1,9 @@
 using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
+using Tallenix.Libraries.CSharp.Logging.Abstractions;
 using Tallenix.Libraries.CSharp.Logging.Abstractions.Models;
 using Tallenix.Libraries.CSharp.Logging.Implementations;
 using Tallenix.Libraries.CSharp.ObjectStorage.S3.Abstractions.Models;
@@ -60,6 +62,34 @@ public class LegacyLoggingTests(MotoServer moto)
 		Assert.Equal(LogLevel.Debug, app.Single("Executed endpoint 'HTTP: POST /echo'").Level);
 	}
 
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public async Task BothServiceVersionsKeepCookiesOutAndLetAnOuterHandlerAnswerAFailure(bool older)
+	{
+		await using var app = await TestApp.StartAsync(
+			s =>
+			{
+				s.AddLogging(o => AllAt(o, LogLevel.Information));
+				if (older)
+				{
+					s.AddTransient<ILoggingService, LoggingService>();
+				}
+			},
+			a =>
+			{
+				a.Use(TestApp.Catch);
+				a.UseLogging();
+			});
+
+		await app.PostAsync("/echo");
+		Assert.Contains(app.Records, e => e.Message.Contains("X-Test: t"));
+		Assert.Contains(app.Records, e => e.Message.Contains("X-Reply: yes"));
+		Assert.DoesNotContain(app.Records, e => e.Message.Contains("secret"));
+
+		await app.PostToFailingEndpointAsync();
+	}
+
 	[Fact]
 	public async Task EndpointAttributeOverridesOnlyWhatItSets()
 	{
@@ -92,6 +122,7 @@ public class LegacyLoggingTests(MotoServer moto)
 		var text = await moto.ReadAsync("legacy-logs", key);
 		Assert.All(_records, record => Assert.Contains(record, text));
 		Assert.DoesNotContain("Authorization", text);
+		Assert.DoesNotContain("secret", text);
 		Assert.All(_records, record => Assert.False(app.Has(record)));
 	}
 

@@ -31,6 +31,7 @@ internal sealed class TestApp : IAsyncDisposable
 		var app = builder.Build();
 		pipeline(app);
 		app.MapPost("/echo", Echo);
+		app.MapPost("/throw", _ => throw new InvalidOperationException("endpoint failed"));
 		endpoints?.Invoke(app);
 		await app.StartAsync();
 
@@ -44,23 +45,53 @@ internal sealed class TestApp : IAsyncDisposable
 	{
 		var body = await new StreamReader(context.Request.Body).ReadToEndAsync();
 		context.Response.Headers["X-Reply"] = "yes";
+		context.Response.Headers.SetCookie = "session=secret";
 		await context.Response.WriteAsync("echo:" + body);
 	}
 
 	/// <summary>
-	/// Posts the body with a query, a plain header and an Authorization header; asserts the
+	/// An outer error handler, registered before the library: answers a failure further in with
+	/// 500 and "failed".
+	/// </summary>
+	public static async Task Catch(HttpContext context, RequestDelegate next)
+	{
+		try
+		{
+			await next(context);
+		}
+		catch (InvalidOperationException)
+		{
+			context.Response.StatusCode = 500;
+			await context.Response.WriteAsync("failed");
+		}
+	}
+
+	/// <summary>
+	/// Posts the body with a query, a plain header, a cookie and an Authorization header; asserts the
 	/// endpoint read the whole body and the client got the whole answer.
 	/// </summary>
 	public async Task PostAsync(string path, string body = "hello")
 	{
 		var request = new HttpRequestMessage(HttpMethod.Post, path + "?a=1&b=2") { Content = new StringContent(body) };
 		request.Headers.Add("X-Test", "t");
+		request.Headers.Add("Cookie", "session=secret");
 		request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", "secret");
 
 		var response = await _app.GetTestClient().SendAsync(request);
 
 		Assert.Equal(200, (int)response.StatusCode);
 		Assert.Equal("echo:" + body, await response.Content.ReadAsStringAsync());
+	}
+
+	/// <summary>
+	/// Posts to /throw, whose endpoint fails; asserts that <see cref="Catch"/> answered the client.
+	/// </summary>
+	public async Task PostToFailingEndpointAsync()
+	{
+		var response = await _app.GetTestClient().PostAsync("/throw", new StringContent("hello"));
+
+		Assert.Equal(500, (int)response.StatusCode);
+		Assert.Equal("failed", await response.Content.ReadAsStringAsync());
 	}
 
 	/// <summary>

@@ -212,31 +212,37 @@ public class LoggingService : ILoggingService
         {
             context.Response.Body = replacement;
 
-            await nextAsync(context);
-
-            // Rewind once to copy to the real stream and again to read it; skipping either gives
-            // an empty copy or an empty log entry.
-            replacement.Seek(0L, SeekOrigin.Begin);
-            await replacement.CopyToAsync(original);
-            replacement.Seek(0L, SeekOrigin.Begin);
-
-            // Disposing the reader also disposes the memory stream, which is already scoped to
-            // this block.
-            using var reader = new StreamReader(replacement);
-
-            var body = reader.ReadToEnd();
-
-            _results.Add(new LoggingResult()
+            try
             {
-                Message = "Response body:\n",
-                Part = "{Body}",
-                Content = body,
-                Level = level
-            });
-        }
+                await nextAsync(context);
 
-        // Restores the original stream so later components do not write into the disposed buffer.
-        context.Response.Body = original;
+                // Rewind once to copy to the real stream and again to read it; skipping either gives
+                // an empty copy or an empty log entry.
+                replacement.Seek(0L, SeekOrigin.Begin);
+                await replacement.CopyToAsync(original);
+                replacement.Seek(0L, SeekOrigin.Begin);
+
+                // Disposing the reader also disposes the memory stream, which is already scoped to
+                // this block.
+                using var reader = new StreamReader(replacement);
+
+                var body = reader.ReadToEnd();
+
+                _results.Add(new LoggingResult()
+                {
+                    Message = "Response body:\n",
+                    Part = "{Body}",
+                    Content = body,
+                    Level = level
+                });
+            }
+            finally
+            {
+                // Restores the original stream, even when the pipeline throws, so later components
+                // do not write into the disposed buffer.
+                context.Response.Body = original;
+            }
+        }
 
         _logger.LogDebug("Finish response body processing.");
     }
@@ -265,9 +271,9 @@ public class LoggingService : ILoggingService
 
         foreach (var (key, value) in headers)
         {
-            // Authorization headers are left out of every record, request and response alike,
-            // matched case-insensitively.
-            if (string.Equals(key, "Authorization", StringComparison.OrdinalIgnoreCase))
+            // Authorization and cookie headers are left out of every record, request and response
+            // alike, matched case-insensitively.
+            if (new[] { "Authorization", "Cookie", "Set-Cookie" }.Contains(key, StringComparer.OrdinalIgnoreCase))
             {
                 continue;
             }

@@ -170,21 +170,26 @@ public class LoggingService : ILoggingService
         using var replacement = new MemoryStream();
         // Downstream writes go to memory so the body can be read for logging.
         context.Response.Body = replacement;
-        await nextAsync(context);
+        try
+        {
+            await nextAsync(context);
 
-        replacement.Seek(0, SeekOrigin.Begin);
-        // Copying to the real stream must come first; the reader below disposes the replacement
-        // when it goes out of scope.
-        await replacement.CopyToAsync(original);
+            replacement.Seek(0, SeekOrigin.Begin);
+            // Copying to the real stream must come first; the reader below disposes the replacement
+            // when it goes out of scope.
+            await replacement.CopyToAsync(original);
 
-        replacement.Seek(0, SeekOrigin.Begin);
-        using var reader = new StreamReader(replacement);
-        var body = await reader.ReadToEndAsync();
-        _logger.Log(level, "Response Body:\n{Body}", body);
-
-        // Restoring the original stream keeps outer middleware writing to the client, not to the
-        // disposed buffer.
-        context.Response.Body = original;
+            replacement.Seek(0, SeekOrigin.Begin);
+            using var reader = new StreamReader(replacement);
+            var body = await reader.ReadToEndAsync();
+            _logger.Log(level, "Response Body:\n{Body}", body);
+        }
+        finally
+        {
+            // Restoring the original stream, even when the pipeline throws, keeps outer middleware
+            // writing to the client, not to the disposed buffer.
+            context.Response.Body = original;
+        }
         _logger.LogDebug("Finish response body processing.");
     }
 
@@ -203,9 +208,9 @@ public class LoggingService : ILoggingService
 
         foreach (var (key, value) in headers)
         {
-            // Authorization headers are left out in any letter case, so credentials never reach
-            // the log.
-            if (string.Equals(key, "Authorization", StringComparison.OrdinalIgnoreCase)) { continue; }
+            // Authorization and cookie headers are left out in any letter case, so credentials
+            // never reach the log.
+            if (new[] { "Authorization", "Cookie", "Set-Cookie" }.Contains(key, StringComparer.OrdinalIgnoreCase)) { continue; }
 
             // Header values with several entries print joined by StringValues' own formatting, one
             // header per line.

@@ -243,14 +243,20 @@ internal class HttpLoggingOperation : IHttpLoggingOperation, IAsyncDisposable
         // The endpoint writes into a memory buffer instead of the real response stream. This is
         // what lets the body be captured.
         response.Body = temporaryBody;
-        await nextAsync(context);
-        // The buffer is rewound and copied to the client's stream before the original stream is
-        // restored. If the copy were skipped, the client would get an empty body.
-        temporaryBody.Seek(0, SeekOrigin.Begin);
-        await temporaryBody.CopyToAsync(body);
-        // If the next delegate throws, this line is never reached and the response keeps the
-        // buffer as its body.
-        response.Body = body;
+        try
+        {
+            await nextAsync(context);
+            // The buffer is rewound and copied to the client's stream before the original stream is
+            // restored. If the copy were skipped, the client would get an empty body.
+            temporaryBody.Seek(0, SeekOrigin.Begin);
+            await temporaryBody.CopyToAsync(body);
+        }
+        finally
+        {
+            // Restored even when the next delegate throws, so outer error handling writes to the
+            // client and not to the disposed buffer.
+            response.Body = body;
+        }
         return await ResetAndReadAsync(temporaryBody);
     }
 

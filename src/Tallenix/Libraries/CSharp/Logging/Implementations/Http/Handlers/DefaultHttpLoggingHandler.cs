@@ -23,7 +23,9 @@ internal class DefaultHttpLoggingHandler : IHttpLoggingHandler
     /// </summary>
     private static readonly string[] _prohibitedKeys = new[]
     {
-        "Authorization"
+        "Authorization",
+        "Cookie",
+        "Set-Cookie"
     };
     
     /// <summary>
@@ -69,9 +71,8 @@ internal class DefaultHttpLoggingHandler : IHttpLoggingHandler
     /// <param name="context">Logging Context</param>
     public void LogRequestQuery(IEnumerable<KeyValuePair<string, string>>? query, LogLevel level, IHttpLoggingContext context)
     {
-        // The null-forgiving operator passes a possible null straight to Format, and enumerating
-        // it there would throw.
-        string? formatted = Format(query!);
+        // A null query is formatted as an empty list.
+        string? formatted = Format(query ?? []);
         _logger.Log(level, "Request query parameters: {Query}", formatted);
     }
 
@@ -83,7 +84,7 @@ internal class DefaultHttpLoggingHandler : IHttpLoggingHandler
     /// <param name="context">Logging Context</param>
     public void LogRequestHeaders(IEnumerable<KeyValuePair<string, string>>? headers, LogLevel level, IHttpLoggingContext context)
     {
-        string? formatted = Format(headers!);
+        string? formatted = Format(headers ?? []);
         _logger.Log(level, "Request headers: {Headers}", formatted);
     }
 

@@ -16,7 +16,7 @@ internal class DefaultHttpLoggingHandler : IHttpLoggingHandler
     /// Matched case-insensitively, so "authorization" or "AUTHORIZATION" is skipped too; add header
     /// names here to keep their values out of every pair list.
     /// </summary>
-    private static readonly string[] _prohibitedKeys = { "Authorization", };
+    private static readonly string[] _prohibitedKeys = { "Authorization", "Cookie", "Set-Cookie", };
 
     /// <summary>
     /// Four spaces indent each value under its message line, so multi-part values read as a block.
