@@ -14,8 +14,8 @@ public static class Type_Extensions
 	{
 		// Named and versioned after the type's assembly, so every type in one assembly gets an
 		// equally named source.
-		var reflectedType = type.Assembly;
-		var assemblyName  = reflectedType.GetName();
+		var assembly     = type.Assembly;
+		var assemblyName = assembly.GetName();
 
 		return assemblyName.CreateActivitySource();
 	}

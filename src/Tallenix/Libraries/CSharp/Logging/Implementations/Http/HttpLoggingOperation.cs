@@ -68,7 +68,7 @@ internal class HttpLoggingOperation : IHttpLoggingOperation, IAsyncDisposable
     /// <param name="context">The context of current operation</param>
     private void LogExecuting(IHttpLoggingContext context)
     {
-        Execute(logger => logger.LogExecuting(context.Settings.RequestExecutingLevel, context));
+        Execute(handler => handler.LogExecuting(context.Settings.RequestExecutingLevel, context));
     }
     
     /// <summary>
@@ -99,7 +99,7 @@ internal class HttpLoggingOperation : IHttpLoggingOperation, IAsyncDisposable
         }
 
         _message.RequestUrl = context.HttpContext.Request.Path;
-        Execute(logger => logger.LogRequestUrl(_message.RequestUrl, level, context));
+        Execute(handler => handler.LogRequestUrl(_message.RequestUrl, level, context));
     }
 
     /// <summary>
@@ -118,7 +118,7 @@ internal class HttpLoggingOperation : IHttpLoggingOperation, IAsyncDisposable
         // Query keys with several values turn into several pairs, so a key can appear more than
         // once.
         _message.RequestQuery = Convert(context.HttpContext.Request.Query);
-        Execute(logger => logger.LogRequestQuery(_message.RequestQuery, level, context));
+        Execute(handler => handler.LogRequestQuery(_message.RequestQuery, level, context));
     }
 
     /// <summary>
@@ -137,7 +137,7 @@ internal class HttpLoggingOperation : IHttpLoggingOperation, IAsyncDisposable
         // Authorization headers are still kept in the message at this point. Only the default
         // handler's formatter drops them when writing text.
         _message.RequestHeaders = Convert(context.HttpContext.Request.Headers);
-        Execute(logger => logger.LogRequestHeaders(_message.RequestHeaders, level, context));
+        Execute(handler => handler.LogRequestHeaders(_message.RequestHeaders, level, context));
     }
 
     /// <summary>
@@ -156,7 +156,7 @@ internal class HttpLoggingOperation : IHttpLoggingOperation, IAsyncDisposable
         }
         
         _message.RequestBody = await GetRequestBodyAsync(context.HttpContext);
-        Execute(logger => logger.LogRequestBody(_message.RequestBody, level, context));
+        Execute(handler => handler.LogRequestBody(_message.RequestBody, level, context));
     }
     
     /// <summary>
@@ -226,7 +226,7 @@ internal class HttpLoggingOperation : IHttpLoggingOperation, IAsyncDisposable
         }
         
         _message.ResponseBody = await GetResponseBodyAsync(nextAsync, context.HttpContext);
-        Execute(logger => logger.LogResponseBody(_message.ResponseBody, level, context));
+        Execute(handler => handler.LogResponseBody(_message.ResponseBody, level, context));
     }
     
     /// <summary>
@@ -276,7 +276,7 @@ internal class HttpLoggingOperation : IHttpLoggingOperation, IAsyncDisposable
         // Any integer status code is cast to the enum. A code the enum does not name keeps its
         // numeric value.
         _message.ResponseStatusCode = (System.Net.HttpStatusCode) context.HttpContext.Response.StatusCode;
-        Execute(logger => logger.LogResponseStatusCode(_message.ResponseStatusCode, level, context));
+        Execute(handler => handler.LogResponseStatusCode(_message.ResponseStatusCode, level, context));
     }    
     
     /// <summary>
@@ -293,7 +293,7 @@ internal class HttpLoggingOperation : IHttpLoggingOperation, IAsyncDisposable
         }
 
         _message.ResponseHeaders = Convert(context.HttpContext.Response.Headers);
-        Execute(logger => logger.LogResponseHeaders(_message.ResponseHeaders, level, context));
+        Execute(handler => handler.LogResponseHeaders(_message.ResponseHeaders, level, context));
     }  
     
     /// <summary>
@@ -302,7 +302,7 @@ internal class HttpLoggingOperation : IHttpLoggingOperation, IAsyncDisposable
     /// <param name="context">The context of current operation</param>
     private void LogExecuted(IHttpLoggingContext context)
     {
-        Execute(logger => logger.LogExecuted(context.Settings.RequestExecutingLevel, context));
+        Execute(handler => handler.LogExecuted(context.Settings.RequestExecutingLevel, context));
     }
 
     /// <summary>
@@ -329,9 +329,9 @@ internal class HttpLoggingOperation : IHttpLoggingOperation, IAsyncDisposable
         
         // Handlers run in order, one after another. An exception from one handler stops the
         // handlers after it.
-        foreach (IHttpLoggingHandler logger in _handlers)
+        foreach (IHttpLoggingHandler handler in _handlers)
         {
-            action(logger);    
+            action(handler);    
         }
     }
 
@@ -349,9 +349,9 @@ internal class HttpLoggingOperation : IHttpLoggingOperation, IAsyncDisposable
         // All handler saves start before any of them is awaited, so they can run at the same time.
         // WhenAll fails if any one of them fails.
         List<Task> tasks = new List<Task>();
-        foreach (IHttpLoggingHandler logger in _handlers)
+        foreach (IHttpLoggingHandler handler in _handlers)
         {
-            Task task = asyncAction(logger);
+            Task task = asyncAction(handler);
             tasks.Add(task);
         }
         
