@@ -281,9 +281,7 @@ public class LoggingService : ILoggingService
             builder.AppendLine($"{key}: {value}");
         }
 
-        var output = builder.ToString();
-
-        return output;
+        return builder.ToString();
     }
 
     private async Task Publish(bool saveToS3, string traceId)
@@ -317,8 +315,6 @@ public class LoggingService : ILoggingService
                 .AppendLine();
         }
 
-        var fileContent = Encoding.UTF8.GetBytes(builder.ToString());
-
-        return fileContent;
+        return Encoding.UTF8.GetBytes(builder.ToString());
     }
 }

@@ -351,8 +351,7 @@ internal class HttpLoggingOperation : IHttpLoggingOperation, IAsyncDisposable
         List<Task> tasks = new List<Task>();
         foreach (IHttpLoggingHandler handler in _handlers)
         {
-            Task task = asyncAction(handler);
-            tasks.Add(task);
+            tasks.Add(asyncAction(handler));
         }
         
         await Task.WhenAll(tasks);

@@ -100,7 +100,6 @@ public static class TallenixSerilogFormattersFactory
 		
 		// Double quotes are swapped for single quotes because string literals in Serilog
 		// expressions use single quotes. A quote inside a label value would break the template.
-		var raw = JsonConvert.SerializeObject(labels).Replace('"', '\'');
-		return raw ?? string.Empty;
+		return JsonConvert.SerializeObject(labels).Replace('"', '\'');
 	}
 }
